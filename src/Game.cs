@@ -667,7 +667,7 @@ public class Game : MonoBehaviour
 
 		if (targetSectionInfo.IsNorthAccessible() && (int)(this.targetPosition.y) < (GetOuterLevelSize() - 1))
 		{
-			while (this.maze[(int)this.targetPosition.x, (int)this.targetPosition.y + 1].IsSouthAccessible())
+			while (!this.maze[(int)this.targetPosition.x, (int)this.targetPosition.y + 1].IsSouthAccessible())
 			{
 				this.maze[(int)targetPosition.x,(int)targetPosition.y + 1] = this.GetRandomSectionInfo();
 			}
@@ -675,7 +675,7 @@ public class Game : MonoBehaviour
 
 		if (targetSectionInfo.IsEastAccessible() && (int)(this.targetPosition.x) < (GetOuterLevelSize() - 1))
 		{
-			while (this.maze[(int)this.targetPosition.x + 1, (int)this.targetPosition.y].IsWestAccessible())
+			while (!this.maze[(int)this.targetPosition.x + 1, (int)this.targetPosition.y].IsWestAccessible())
 			{
 				this.maze[(int)targetPosition.x + 1,(int)targetPosition.y] = this.GetRandomSectionInfo();
 			}
@@ -683,7 +683,7 @@ public class Game : MonoBehaviour
 
 		if (targetSectionInfo.IsSouthAccessible() && (int)(this.targetPosition.y) > 0)
 		{
-			while (this.maze[(int)this.targetPosition.x, (int)this.targetPosition.y - 1].IsNorthAccessible())
+			while (!this.maze[(int)this.targetPosition.x, (int)this.targetPosition.y - 1].IsNorthAccessible())
 			{
 				this.maze[(int)targetPosition.x,(int)targetPosition.y - 1] = this.GetRandomSectionInfo();
 			}
@@ -691,7 +691,7 @@ public class Game : MonoBehaviour
 
 		if (targetSectionInfo.IsWestAccessible() && (int)(this.targetPosition.x) > 0)
 		{
-			while (this.maze[(int)this.targetPosition.x - 1, (int)this.targetPosition.y].IsEastAccessible())
+			while (!this.maze[(int)this.targetPosition.x - 1, (int)this.targetPosition.y].IsEastAccessible())
 			{
 				this.maze[(int)targetPosition.x - 1,(int)targetPosition.y] = this.GetRandomSectionInfo();
 			}

@@ -15,7 +15,7 @@ public class Util
 		 *Implementation based on: http://answers.unity3d.com/questions/294974/setting-precision-on-a-float-c.html
 		 **/
 
-		int intValue = (int)(Mathf.Abs(value)); //Only the absolute value is written, without a sign
+		int intValue = (int)(Mathf.Abs(value)); //The sign is written in front of the absolute value
 		// For 3.14159 and 2 decimals this gives 314 - 300 = 14, so the result is 3.14; extra
 		// digits are truncated, not rounded.
 		int decimalValue = (int)(Mathf.Abs(value) * Mathf.Pow(10, decimals)) - intValue * (int)Mathf.Pow(10, decimals);
@@ -28,7 +28,7 @@ public class Util
 			decimalString = "0" + decimalString;
 		}
 
-		return ""+intValue+"."+decimalString; //Custom string concatentation due to the lack of String.Format() support
+		return (value < 0 ? "-" : "")+intValue+"."+decimalString; //Custom string concatentation due to the lack of String.Format() support
 	}
 
 	public static Vector2 GetInvertedMousePosition()
