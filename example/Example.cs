@@ -132,6 +132,6 @@ public static class Example
 		foreach (string clip in AudioSource.started)
 			text.AppendLine("played " + clip);
 		AudioSource.started.Clear();
-		return text.ToString();
+		return text.AppendLine().ToString();
 	}
 }
