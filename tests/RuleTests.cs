@@ -9,35 +9,40 @@ public class RuleTests : GameTest
 	[Fact]
 	public void StepsAndPushesFollowOpeningsMovableLinesAndTheEdge()
 	{
-		Example.Play("Space");
 		HashSet<string> kinds = new HashSet<string>();
 		int steps = 0, blocked = 0;
-		for (int x = 0; x < Size; x++)
-			for (int z = 0; z < Size; z++)
-			{
-				if ((x, z) == Indices(Target))
-					continue;
-				kinds.Add(Kind(SectionAt(x, z)));
-				for (int facing = 0; facing < 4; facing++)
+		for (int seed = 0; kinds.Count < 20 && seed < 10; seed++)
+		{
+			UnityEngine.Random.seed = seed;
+			Example.BuildScene();
+			Example.Play("Space");
+			for (int x = 0; x < Size; x++)
+				for (int z = 0; z < Size; z++)
 				{
-					(int dx, int dz) = Step(facing);
-					Game.health = 100;
-					Place(x, z, facing);
-					bool forward = CanStep(x, z, facing);
-					Assert.Equal(forward, Drew("controller_forward"));
-					bool line = facing % 2 == 0 ? x % 2 == 0 : z % 2 == 0;
-					Assert.Equal(line && InMaze(x + dx, z + dz), Drew("controller_push"));
-
-					if ((x - dx, z - dz) == Indices(Target))
+					if ((x, z) == Indices(Target))
 						continue;
-					bool backward = CanStep(x, z, (facing + 2) % 4);
-					Key(KeyCode.DownArrow);
-					Assert.Equal(backward ? (x - dx, z - dz) : (x, z), Indices(Player));
-					steps += forward ? 1 : 0;
-					blocked += forward ? 0 : 1;
+					kinds.Add(Kind(SectionAt(x, z)));
+					for (int facing = 0; facing < 4; facing++)
+					{
+						(int dx, int dz) = Step(facing);
+						Game.health = 100;
+						Place(x, z, facing);
+						bool forward = CanStep(x, z, facing);
+						Assert.Equal(forward, Drew("controller_forward"));
+						bool line = facing % 2 == 0 ? x % 2 == 0 : z % 2 == 0;
+						Assert.Equal(line && InMaze(x + dx, z + dz), Drew("controller_push"));
+
+						if ((x - dx, z - dz) == Indices(Target))
+							continue;
+						bool backward = CanStep(x, z, (facing + 2) % 4);
+						Key(KeyCode.DownArrow);
+						Assert.Equal(backward ? (x - dx, z - dz) : (x, z), Indices(Player));
+						steps += forward ? 1 : 0;
+						blocked += forward ? 0 : 1;
+					}
 				}
-			}
-		Assert.True(kinds.Select(k => k[0]).Distinct().Count() == 5 && steps > 0 && blocked > 0);
+		}
+		Assert.True(kinds.Count == 20 && steps > 0 && blocked > 0);
 	}
 
 	[Fact]
