@@ -67,7 +67,7 @@ public class RuleTests : GameTest
 				(int dx, int dz) = Step(facing);
 				if (Opens(x, z, facing) && InMaze(x + dx, z + dz))
 				{
-					Assert.True(Opens(x + dx, z + dz, (facing + 2) % 4));
+					Assert.True(CanStep(x, z, facing));
 					sides++;
 				}
 			}
