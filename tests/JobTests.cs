@@ -9,7 +9,7 @@ public class JobTests : GameTest
 	[Fact]
 	public void StartGame()
 	{
-		Assert.Contains("-[ Scarab Amazing ]-", Message());
+		Assert.Contains("You just woke up", Message());
 		Assert.Equal(25, All<Section>().Length);
 		Assert.True(IsMovable(Indices(Player).x, Indices(Player).z));
 		Assert.False(IsMovable(Indices(Target).x, Indices(Target).z));
@@ -142,7 +142,7 @@ public class JobTests : GameTest
 		Assert.Equal("game_over", AudioSource.started.Last());
 
 		Example.Play("Space");
-		Assert.Contains("Scarab Amazing", Message());
+		Assert.Contains("You just woke up", Message());
 		Assert.Equal(100, Game.health);
 	}
 
