@@ -473,7 +473,7 @@ public class Game : MonoBehaviour
 				newScore += percentex;
 			}
 			message += "Health remaining: " + Mathf.Max(health, 0) + "\n\n";
-			newScore += health;
+			newScore += Mathf.Max(health, 0);
 
 			message += "FINAL SCORE: " + newScore;
 
