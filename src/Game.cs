@@ -1607,10 +1607,13 @@ public class Game : MonoBehaviour
 		GUI.skin.label.alignment = temp;
 
 		//Check if the user clicked the mouse button
-		if ((CONTINUE_BUTTON_RECT.Contains(Util.GetInvertedMousePosition()) && Input.GetMouseButtonDown(0)) ||
-			Input.GetKeyDown(KeyCode.Space))
+		if (!ignoringInput && ((CONTINUE_BUTTON_RECT.Contains(Util.GetInvertedMousePosition()) && Input.GetMouseButtonDown(0)) ||
+			Input.GetKeyDown(KeyCode.Space)))
 		{
 			result = true;
+
+			//Ignore the rest of this frame's input, so the next message or state doesn't take it too
+			ignoringInput = true;
 		}
 
 		return result;
