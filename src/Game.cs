@@ -575,7 +575,7 @@ public class Game : MonoBehaviour
 			}
 
 			//Reset minimap section position
-			minimapSectionRect.x = 0;
+			minimapSectionRect.x = 3;
 			minimapSectionRect.y += minimapSectionOffset.y;
 		}
 
