@@ -718,7 +718,7 @@ public class Game : MonoBehaviour
 
 		//Change music
 		audio.Stop();
-		int index = Mathf.Min(2, Game.innerLevelSize - 2);
+		int index = Mathf.Min(2, Game.innerLevelSize - MIN_LEVEL_SIZE);
 		if (index == 0)
 			audio.clip = this.level1Music;
 		else if (index == 1)
@@ -1502,7 +1502,7 @@ public class Game : MonoBehaviour
 	private void CreateOtherLevelObjects()
 	{
 		//Determine how many money, medikit and treasure objects we want
-		int maxMoneyObjects = (int)(((Game.innerLevelSize * Game.innerLevelSize) - 1) * 0.5f * Game.ADJUSTING_TIME);
+		int maxMoneyObjects = (int)(((Game.innerLevelSize * Game.innerLevelSize) - 1) * 0.5f * 0.75f);
 		int maxTreasureObjects = (int)(((Game.innerLevelSize * Game.innerLevelSize) - 1) * 0.5f * 0.25f);
 		int maxMedikitObjects = (int)(((Game.innerLevelSize * Game.innerLevelSize) - 1) * 0.25f);
 
