@@ -58,7 +58,7 @@ public class FontWriter : MonoBehaviour {
 			
 			//Determine which character it is.
 			if ('0' <= s[i] && s[i] <= '9') {
-				num = (int)(s[i]) - (int)('0');
+				num = s[i] - '0';
 			} else if (s[i] == ' ') {
 				ignore = true; //We'll skip drawing textures for this character.
 			} else if (s[i] == '.') {

@@ -429,7 +429,7 @@ public class Game : MonoBehaviour
 			}
 			else
 			{
-				message += "Exploration bonus: " + (int)percentex + "\n";
+				message += "Exploration bonus: " + percentex + "\n";
 				newScore += percentex;
 			}
 			message += "Health regenerated: " + GetLevelEndHealthIncrement();
@@ -469,7 +469,7 @@ public class Game : MonoBehaviour
 			}
 			else
 			{
-				message += "Exploration bonus: " + (int)percentex + "\n";
+				message += "Exploration bonus: " + percentex + "\n";
 				newScore += percentex;
 			}
 			message += "Health remaining: " + Mathf.Max(health, 0) + "\n\n";
@@ -1494,7 +1494,7 @@ public class Game : MonoBehaviour
 				explored++;
 		}
 
-		float percentage = (float)explored/((float)GetOuterLevelSize() * (float)GetOuterLevelSize())*100;
+		float percentage = (float)explored/(GetOuterLevelSize() * GetOuterLevelSize())*100;
 
 		return percentage;
 	}
