@@ -617,27 +617,23 @@ public class Game : MonoBehaviour
 		this.ChangeState(Game.State.SHOWING_WELCOME_MESSAGE);
 
 		//Destroy existing sections
-		foreach (Object o in FindObjectsOfType(typeof(Section)))
+		foreach (Section section in FindObjectsOfType(typeof(Section)))
 		{
-			Section g = (Section)o;
-			Destroy(g.gameObject);
+			Destroy(section.gameObject);
 		}
 
 		//Destroy existing objects (treasure, money, medikit)
-		foreach (Object o in FindObjectsOfType(typeof(Money)))
+		foreach (Money money in FindObjectsOfType(typeof(Money)))
 		{
-			Money gameObj = (Money)o;
-			Destroy(gameObj.gameObject);
+			Destroy(money.gameObject);
 		}
-		foreach (Object o in FindObjectsOfType(typeof(Medikit)))
+		foreach (Medikit medikit in FindObjectsOfType(typeof(Medikit)))
 		{
-			Medikit gameObj = (Medikit)o;
-			Destroy(gameObj.gameObject);
+			Destroy(medikit.gameObject);
 		}
-		foreach (Object o in FindObjectsOfType(typeof(Treasure)))
+		foreach (Treasure treasure in FindObjectsOfType(typeof(Treasure)))
 		{
-			Treasure gameObj = (Treasure)o;
-			Destroy(gameObj.gameObject);
+			Destroy(treasure.gameObject);
 		}
 
 		//Determine floor and area size

@@ -39,6 +39,6 @@ public class Util
 		 **/
 
 		Vector3 mousePosition = Input.mousePosition;
-		return new Vector2(mousePosition.x, Screen.height - Input.mousePosition.y);
+		return new Vector2(mousePosition.x, Screen.height - mousePosition.y);
 	}
 }
