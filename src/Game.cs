@@ -421,16 +421,16 @@ public class Game : MonoBehaviour
 			string message = "Congratulations!\nYou will now continue to level " + Game.innerLevelSize + "!\n\nScore: " + score + "\n";
 			int newScore = this.score;
 
-			int percentex = (int)Mathf.Abs(this.GetPercentageExplored());
-			if (percentex == 100)
+			int percentageExplored = (int)Mathf.Abs(this.GetPercentageExplored());
+			if (percentageExplored == 100)
 			{
 				message += "Full exploration bonus: " + Game.SCORE_INCREASE_FULL_EXPLORATION + "\n";
 				newScore += Game.SCORE_INCREASE_FULL_EXPLORATION;
 			}
 			else
 			{
-				message += "Exploration bonus: " + percentex + "\n";
-				newScore += percentex;
+				message += "Exploration bonus: " + percentageExplored + "\n";
+				newScore += percentageExplored;
 			}
 			message += "Health regenerated: " + GetLevelEndHealthIncrement();
 			message += "\n\nNew score: " + newScore;
@@ -439,14 +439,14 @@ public class Game : MonoBehaviour
 			{
 				health += GetLevelEndHealthIncrement();
 
-				int per = (int)Mathf.Abs(this.GetPercentageExplored());
-				if (per == 100)
+				int percentage = (int)Mathf.Abs(this.GetPercentageExplored());
+				if (percentage == 100)
 				{
 					score += Game.SCORE_INCREASE_FULL_EXPLORATION;
 				}
 				else
 				{
-					score += per;
+					score += percentage;
 				}
 
 				innerLevelSize += 1;
@@ -461,16 +461,16 @@ public class Game : MonoBehaviour
 			message += "Score: " + score + "\n";
 			int newScore = this.score;
 
-			int percentex = (int)Mathf.Abs(this.GetPercentageExplored());
-			if (percentex == 100)
+			int percentageExplored = (int)Mathf.Abs(this.GetPercentageExplored());
+			if (percentageExplored == 100)
 			{
 				message += "Full exploration bonus: " + Game.SCORE_INCREASE_FULL_EXPLORATION + "\n";
 				newScore += Game.SCORE_INCREASE_FULL_EXPLORATION;
 			}
 			else
 			{
-				message += "Exploration bonus: " + percentex + "\n";
-				newScore += percentex;
+				message += "Exploration bonus: " + percentageExplored + "\n";
+				newScore += percentageExplored;
 			}
 			message += "Health remaining: " + Mathf.Max(health, 0) + "\n\n";
 			newScore += Mathf.Max(health, 0);
@@ -1382,9 +1382,9 @@ public class Game : MonoBehaviour
 		else if (Game.state == State.SLIDING_ADJUSTING)
 		{
 			//Make all components non-kinematic again
-			foreach (SectionInfo i in maze)
+			foreach (SectionInfo sectionInfo in maze)
 			{
-				i.sectionObject.rigidbody.isKinematic = false;
+				sectionInfo.sectionObject.rigidbody.isKinematic = false;
 			}
 
 			//Destroy old section object
@@ -1413,9 +1413,9 @@ public class Game : MonoBehaviour
 			this.adjustingTimeLeft = Game.ADJUSTING_TIME;
 
 			//Change all components to kinimatic to we can interpolate easier
-			foreach (SectionInfo i in maze)
+			foreach (SectionInfo sectionInfo in maze)
 			{
-				i.sectionObject.rigidbody.isKinematic = true;
+				sectionInfo.sectionObject.rigidbody.isKinematic = true;
 			}
 
 			//Store current positions and rotations for interpolation
@@ -1447,11 +1447,11 @@ public class Game : MonoBehaviour
 
 	private Vector3 SectionIndexToCoordinate(Vector2 sectionIndex)
 	{
-		Vector3 c = new Vector3(-(GetOuterLevelSize()/2f) + 0.5f, -0.07f, -(GetOuterLevelSize()/2f) + 0.5f);
-		c.x += sectionIndex.x;
-		c.z += sectionIndex.y;
+		Vector3 coordinate = new Vector3(-(GetOuterLevelSize()/2f) + 0.5f, -0.07f, -(GetOuterLevelSize()/2f) + 0.5f);
+		coordinate.x += sectionIndex.x;
+		coordinate.z += sectionIndex.y;
 
-		return c;
+		return coordinate;
 	}
 
 	private string GetArrowCharacter()
@@ -1484,9 +1484,9 @@ public class Game : MonoBehaviour
 	private float GetPercentageExplored()
 	{
 		int explored = 0;
-		foreach (SectionInfo i in this.maze)
+		foreach (SectionInfo sectionInfo in this.maze)
 		{
-			if (i.visited)
+			if (sectionInfo.visited)
 				explored++;
 		}
 
@@ -1597,10 +1597,10 @@ public class Game : MonoBehaviour
 		GUI.DrawTexture(new Rect((Screen.width - 418.5f) / 2, (Screen.height - 411.3f) / 2, 418.5f, 411.3f), this.hudTex_messageBox);
 
 		//Draw the message label and center it
-		TextAnchor temp = GUI.skin.label.alignment;
+		TextAnchor previousAlignment = GUI.skin.label.alignment;
 		GUI.skin.label.alignment = TextAnchor.MiddleCenter;
 		GUI.Label(MESSAGE_BOX_TEXT_RECT, message);
-		GUI.skin.label.alignment = temp;
+		GUI.skin.label.alignment = previousAlignment;
 
 		//Check if the user clicked the mouse button
 		if (!ignoringInput && ((CONTINUE_BUTTON_RECT.Contains(Util.GetInvertedMousePosition()) && Input.GetMouseButtonDown(0)) ||
