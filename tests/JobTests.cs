@@ -1,4 +1,4 @@
-// One test for each job in the jobs list, through the example's scene and frame loop.
+// One test for each job the scripts offer, through the example's scene and frame loop.
 using System;
 using System.Linq;
 using UnityEngine;
